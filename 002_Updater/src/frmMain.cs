@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Net;
 using System.Threading;
 using System.Net.Cache;
+using Terminal;
 
 namespace Updater
 {
