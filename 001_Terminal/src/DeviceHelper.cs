@@ -1106,7 +1106,7 @@ namespace Terminal
                 // Blocks start filled with 0xFF, so anything past the program data goes out as
                 // 0xFF.
                 for (int i = 0; i < Data.Length; i++) Data[i] = 0xFF;
-                if ((DataStartByte + BlockNumber * Data.Length) < TotalBytes)
+                if ((BlockNumber * Data.Length) < TotalBytes)
                 {
                     _Stream.Seek(DataStartByte + BlockNumber * Data.Length, SeekOrigin.Begin);
                     for (int i = 0; i < Data.Length; i++)
