@@ -305,10 +305,10 @@ namespace Terminal
         {
             FieldInfo FieldInfo = Struct.GetType().GetField(FieldName);
             int Size = 0;
-            CustomAttributeData CustomAttributes = FieldInfo.CustomAttributes.FirstOrDefault(_F => _F.AttributeType == typeof(MarshalAsAttribute));
+            MarshalAsAttribute CustomAttributes = (MarshalAsAttribute)FieldInfo.GetCustomAttributes(typeof(MarshalAsAttribute), false).FirstOrDefault();
             if (CustomAttributes != null)
             {
-                Size = Convert.ToInt32(CustomAttributes.NamedArguments.FirstOrDefault(_F => string.Compare(_F.MemberName, "SizeConst") == 0).TypedValue.Value);
+                Size = CustomAttributes.SizeConst;
             }
 
             if (Size == 0)
@@ -534,7 +534,7 @@ namespace Terminal
                 Result.Append(Name[I]);
                 // A space is also put at the end of a run of capitals when the next letter is
                 // lower case, which splits an acronym from the word that follows it.
-                if (I > 1 && I < Name.Length - 1 && char.IsUpper(Name[I]) && char.IsUpper(Name[I - 1]) && !char.IsUpper(Name[I + 1]))
+                if (I > 1 && I < Name.Length - 1 && char.IsUpper(Name[I]) && char.IsUpper(Name[I - 1]) && char.IsLower(Name[I + 1]))
                     Result.Append(' ');
             }
 
