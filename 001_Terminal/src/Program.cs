@@ -251,10 +251,10 @@ namespace Terminal
                     new frmSettings.ComSettings(_Serial.iPortName, (Int32)_Serial.iBaudRate, _Serial.iParity.ToString(), (Int32)_Serial.iDataBits, (Int32)_Serial.iStopBits, "None", false, false),
                     new frmSettings.GeneralSettings(true)
                 );
-                if (!ShowSettings())
-                {
-                    Close();
-                }
+                // Cancel leaves the port closed, so the connection check below shows the busy
+                // message and closes the window. (Closing here already, as before, disposes the
+                // form under Mono before the message can be shown.)
+                ShowSettings();
             }
             Text = String.Format("{0} - Terminal", Version);
             //Encoding
