@@ -131,7 +131,7 @@ namespace Tests
             Assert.Equal(_Expected, ControlHelper.GetFromClipBoard());
             Assert.True(Directory.Exists(ControlHelper.ApplicationDirectory));
 
-            Assert.Equal(new Padding(0, 4, 0, 0), new CustomToolStripStatusLabel().Margin);
+            Ui.Run(() => Assert.Equal(new Padding(0, 4, 0, 0), new CustomToolStripStatusLabel().Margin));
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Tests
                     ToolStripStatusLabel _Connection = Ui.Get<ToolStripStatusLabel>(_Form, "lblConnectionStatus");
                     Assert.Equal("Connected", _Connection.ToolTipText);
                     Assert.NotNull(_Connection.Image);
-                    _Form.Close();
+                    Ui.CloseWindow(_Form);
                 }
             });
         }
@@ -81,7 +81,7 @@ namespace Tests
                     Assert.True(Ui.WaitUntil(() => Label(_Form, "lblSerialNumber") == "N/A"));
                     Assert.Equal("N/A", Label(_Form, "lblDate"));
                     Assert.Equal("N/A", Label(_Form, "lblConfiguration"));
-                    _Form.Close();
+                    Ui.CloseWindow(_Form);
                 }
             });
         }
@@ -102,7 +102,7 @@ namespace Tests
                     _Form.Show();
                     Assert.True(Ui.WaitUntil(() => Label(_Form, "lblSerialNumber") == "1234"));
                     Assert.Equal(_Instrument.PortName, Label(_Form, "lblCOMport"));
-                    _Form.Close();
+                    Ui.CloseWindow(_Form);
                 }
             });
         }
@@ -118,12 +118,14 @@ namespace Tests
                 frmMain _Form = new frmMain(new[] { "9.9" });
                 _Form.Show();
                 Assert.True(Ui.WaitUntil(() => _Form.IsDisposed || !_Form.Visible));
+                Ui.Drain();
                 Assert.Contains("COM port is busy", _Messages.Single());
 
                 Ui.AnswerMessage(_Messages);
                 _Form = new frmMain(new[] { "9.9", "/tmp/no-such-port", "9600" });
                 _Form.Show();
                 Assert.True(Ui.WaitUntil(() => _Form.IsDisposed || !_Form.Visible));
+                Ui.Drain();
                 Assert.Equal(2, _Messages.Count(_M => _M.Contains("COM port is busy")));
             });
         }
@@ -156,7 +158,7 @@ namespace Tests
                     Ui.Click(_Form, "btnSettings_Click");
                     Assert.Equal(19200, Ui.Get<frmSettings.Settings>(_Form, "_Settings").Com.BaudRate);
                     Assert.Equal(SerialCommunication.BaudRates.n019200, _Serial.iBaudRate);
-                    _Form.Close();
+                    Ui.CloseWindow(_Form);
                 }
             });
         }
@@ -199,7 +201,7 @@ namespace Tests
                     Assert.True(_Terminal.SelectionStart < _Terminal.Text.Length);
                     Ui.Call(_Terminal, "OnKeyDown", new KeyEventArgs(Keys.PageDown));
                     Assert.Equal(_Terminal.Text.Length, _Terminal.SelectionStart);
-                    _Form.Close();
+                    Ui.CloseWindow(_Form);
                 }
             });
         }
@@ -215,7 +217,7 @@ namespace Tests
                     Assert.True(Ui.Get<DeviceHelper>(_Form, "_DeviceHelper").Sleep());
                     Ui.Click(_Form, "btnWakeup_Click");
                     Assert.True(Ui.WaitUntil(() => Screen(_Form).Text.EndsWith("?^C\r\n^C\r\n")));
-                    _Form.Close();
+                    Ui.CloseWindow(_Form);
                 }
             });
         }
@@ -239,7 +241,7 @@ namespace Tests
                     ControlHelper.SendToClipboard("pasted text");
                     Ui.Click(_Form, "btnPaste_Click");
                     Assert.True(Ui.WaitUntil(() => _Terminal.Text.EndsWith("pasted text")));
-                    _Form.Close();
+                    Ui.CloseWindow(_Form);
                 }
             });
         }
@@ -268,7 +270,7 @@ namespace Tests
                     }
                     Ui.Wait(1000);
                     Assert.Equal(2, Count(_Terminal.Text, "02/03/2031 04:05:06"));
-                    _Form.Close();
+                    Ui.CloseWindow(_Form);
                 }
             });
         }

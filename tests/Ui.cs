@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -37,18 +38,37 @@ namespace Tests
             return File.Exists(_File) ? File.ReadAllLines(_File) : new String[0];
         }
 
+        /// <summary>
+        /// Runs Body on the one window thread of the tests. As in a program, every window lives on
+        /// one thread, where background workers also report back.
+        /// </summary>
         public static void Run(Action Body)
         {
             Exception _Error = null;
-            Thread _Thread = new Thread(() =>
+            ManualResetEvent _Done = new ManualResetEvent(false);
+            Work.Add(() =>
             {
                 try { Body(); }
                 catch (Exception _E) { _Error = _E; }
+                _Done.Set();
             });
+            _Done.WaitOne();
+            if (_Error != null) ExceptionDispatchInfo.Capture(_Error).Throw();
+        }
+
+        private static readonly BlockingCollection<Action> Work = StartWindowThread();
+
+        private static BlockingCollection<Action> StartWindowThread()
+        {
+            BlockingCollection<Action> _Work = new BlockingCollection<Action>();
+            Thread _Thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                foreach (Action _Action in _Work.GetConsumingEnumerable()) _Action();
+            }) { IsBackground = true };
             _Thread.SetApartmentState(ApartmentState.STA);
             _Thread.Start();
-            _Thread.Join();
-            if (_Error != null) ExceptionDispatchInfo.Capture(_Error).Throw();
+            return _Work;
         }
 
         public static Boolean WaitUntil(Func<Boolean> Condition, int Milliseconds = 15000)
@@ -68,9 +88,36 @@ namespace Tests
             WaitUntil(() => false, Milliseconds);
         }
 
+        /// <summary>
+        /// Pumps messages while the delayed status updates of a form that closed itself while
+        /// loading fire into it and fail; a program has ended by then.
+        /// </summary>
+        public static void Drain(int Milliseconds = 3200)
+        {
+            Stopwatch _Watch = Stopwatch.StartNew();
+            while (_Watch.ElapsedMilliseconds < Milliseconds)
+            {
+                try { Application.DoEvents(); }
+                catch (InvalidOperationException) { }
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Closes Form once its delayed status updates (3 s at the most) have run, so that none
+        /// fires into a later test after the form is gone.
+        /// </summary>
+        public static void CloseWindow(Form Form)
+        {
+            Wait(3200);
+            Form.Close();
+        }
+
         public static T Get<T>(Object Instance, String Name)
         {
-            return (T)Instance.GetType().GetField(Name, Members).GetValue(Instance);
+            Type _Type = Instance.GetType();
+            while (_Type.GetField(Name, Members) == null) _Type = _Type.BaseType;
+            return (T)_Type.GetField(Name, Members).GetValue(Instance);
         }
 
         public static Object Call(Object Instance, String Name, params Object[] Arguments)

@@ -190,6 +190,19 @@ namespace Terminal
             return Platform;
         }
 
+        /// <summary>
+        /// Start information that opens a file or folder with the desktop's program. On Linux this
+        /// goes through xdg-open, because Mono does not open a document that is not a program.
+        /// </summary>
+        public static ProcessStartInfo GetOpenStartInfo(string _Path)
+        {
+            if (GetPlatform() == Platform.Linux)
+            {
+                return new ProcessStartInfo("xdg-open", "\"" + _Path + "\"") { UseShellExecute = false };
+            }
+            return new ProcessStartInfo(_Path);
+        }
+
         public static string ApplicationDirectory
         {
             get

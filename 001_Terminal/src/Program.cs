@@ -693,7 +693,7 @@ namespace Terminal
                 // most recent capture is opened with its associated program.
                 txtTerminal.SaveCaptures();
                 Process _Process = new Process();
-                _Process.StartInfo = new ProcessStartInfo(txtTerminal.SessionCaptures[txtTerminal.SessionCaptures.Length - 1]);
+                _Process.StartInfo = ControlHelper.GetOpenStartInfo(txtTerminal.SessionCaptures[txtTerminal.SessionCaptures.Length - 1]);
                 _Process.Start();
             }
             else
@@ -707,7 +707,7 @@ namespace Terminal
             // The log is saved first, so the opened file is up to date.
             txtTerminal.SaveLog();
             Process _Process = new Process();
-            _Process.StartInfo = new ProcessStartInfo(txtTerminal.LogFilePath);
+            _Process.StartInfo = ControlHelper.GetOpenStartInfo(txtTerminal.LogFilePath);
             _Process.Start();
         }
 
@@ -715,7 +715,7 @@ namespace Terminal
         {
             txtTerminal.SaveLog();
             Process _Process = new Process();
-            _Process.StartInfo = new ProcessStartInfo(Path.GetDirectoryName(txtTerminal.LogFilePath));
+            _Process.StartInfo = ControlHelper.GetOpenStartInfo(Path.GetDirectoryName(txtTerminal.LogFilePath));
             _Process.Start();
         }
     }

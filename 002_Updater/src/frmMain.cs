@@ -136,7 +136,7 @@ namespace Updater
 
         private void Check(bool Silent)
         {
-            if (!_Silent)
+            if (!Silent)
             {
                 _FrmAsync = new frmAsync("Software update", "", false);
 
@@ -445,7 +445,7 @@ namespace Updater
                         {
                             _FrmAsync = new frmAsync("Software update", "", false);
 
-                            bgwSoftwareUpdate.RunWorkerAsync(new object[] { "Download", AvailableVersionString, FileName, MD5 });
+                            bgwSoftwareUpdate.RunWorkerAsync(new object[] { "Download", Release, FileName, MD5 });
 
                             _FrmAsync.ShowDialog();
                         }
