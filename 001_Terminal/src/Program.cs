@@ -252,8 +252,8 @@ namespace Terminal
                     new frmSettings.GeneralSettings(true)
                 );
                 // Cancel leaves the port closed, so the connection check below shows the busy
-                // message and closes the window. (Closing here already, as before, disposes the
-                // form under Mono before the message can be shown.)
+                // message and closes the window. Closing here, before the message, would dispose
+                // the form under Mono, and the message could not be shown.
                 ShowSettings();
             }
             Text = String.Format("{0} - Terminal", Version);
