@@ -18,8 +18,13 @@ namespace Tests
         private static String WaitForMessages(List<String> Messages, String Expected, int Milliseconds = 5000)
         {
             Stopwatch _Watch = Stopwatch.StartNew();
-            while (!String.Concat(Messages.ToArray()).Contains(Expected) && _Watch.ElapsedMilliseconds < Milliseconds) Thread.Sleep(50);
-            return String.Concat(Messages.ToArray());
+            while (!Joined(Messages).Contains(Expected) && _Watch.ElapsedMilliseconds < Milliseconds) Thread.Sleep(50);
+            return Joined(Messages);
+        }
+
+        private static String Joined(List<String> Messages)
+        {
+            lock (Messages) return String.Concat(Messages);
         }
 
         [Fact]
@@ -37,7 +42,7 @@ namespace Tests
 
                 // Paused, nothing is raised; on resume the waiting bytes arrive.
                 _Serial.PauseDataReceive();
-                _Messages.Clear();
+                lock (_Messages) _Messages.Clear();
                 Assert.True(_Serial.WriteBytes(new byte[] { 13 }));
                 Thread.Sleep(1000);
                 Assert.Empty(_Messages);
@@ -45,7 +50,7 @@ namespace Tests
                 Assert.Contains("Main Menu", WaitForMessages(_Messages, "Selection"));
 
                 // Replies read by WriteAndRead are not raised as messages.
-                _Messages.Clear();
+                lock (_Messages) _Messages.Clear();
                 Assert.Contains("Selection", _Serial.WriteAndRead(String.Empty, 300));
                 Assert.Equal(new byte[] { (byte)'x' }, _Serial.WriteAndReadBytes(new byte[] { (byte)'x' }, 1, 100));
                 Assert.Equal(Encoding.ASCII.GetBytes("ab"), _Serial.WriteAndReadBytesGen3(Encoding.ASCII.GetBytes("ab"), 2, 300));
