@@ -13,19 +13,6 @@ namespace Tests
     /// </summary>
     public class FirmwareWindowTests
     {
-        private static frmMain Open(Instrument Instrument)
-        {
-            frmMain _Form = new frmMain(new[] { "9.9", Instrument.PortName, "9600" });
-            _Form.Show();
-            Assert.True(Ui.WaitUntil(() => Ui.Get<ToolStripItem>(_Form, "lblSerialNumber").Text == "1234"));
-            return _Form;
-        }
-
-        private static TerminalControl Screen(frmMain Form)
-        {
-            return Ui.Get<TerminalControl>(Form, "txtTerminal");
-        }
-
         private static void AnswerPassword(String Password)
         {
             Ui.Answer<frmPassword>(_Password =>
@@ -42,7 +29,7 @@ namespace Tests
             {
                 using (Instrument _Instrument = new Instrument("", false))
                 {
-                    frmMain _Form = Open(_Instrument);
+                    frmMain _Form = TerminalWindowTests.Open(_Instrument);
                     byte[] _Data;
                     String _Program = UploadTests.MakeProgram(0x401B, 2000, 500, 0, out _Data);
                     List<String> _Messages = new List<String>();
@@ -55,7 +42,7 @@ namespace Tests
                     Assert.Equal(_Data, File.ReadAllBytes(_Instrument.ReceivedFile("image.bin")));
                     // The stand-in reports MMP-ITP, so the update formats and then starts the profiler.
                     Assert.Contains("Ctrl+C", _Messages.Single());
-                    Assert.True(Ui.WaitUntil(() => Screen(_Form).Text.Contains("Starting ...")));
+                    Assert.True(Ui.WaitUntil(() => TerminalWindowTests.Screen(_Form).Text.Contains("Starting ...")));
                     Assert.Equal(SerialCommunication.BaudRates.n009600, Ui.Get<SerialCommunication>(_Form, "_Serial").iBaudRate);
 
                     AnswerPassword("wrong");
@@ -77,7 +64,7 @@ namespace Tests
             {
                 using (Instrument _Instrument = new Instrument("--config LV", false))
                 {
-                    frmMain _Form = Open(_Instrument);
+                    frmMain _Form = TerminalWindowTests.Open(_Instrument);
                     String _Program = Path.GetTempFileName() + ".ahx";
                     String[] _Records = { "S00600004844521B", "S1130000A5A5A5A5A5A5A5A5A5A5A5A5A5A5A5A5E3", "S9030000FC" };
                     File.WriteAllLines(_Program, _Records);
@@ -120,9 +107,9 @@ namespace Tests
 
         private static void SendEnter(frmMain Form)
         {
-            TerminalControl _Terminal = Screen(Form);
+            TerminalControl _Terminal = TerminalWindowTests.Screen(Form);
             int _Menus = _Terminal.Text.Split(new[] { "Main Menu" }, StringSplitOptions.None).Length;
-            Screen(Form).SendCommand(String.Empty, true);
+            TerminalWindowTests.Screen(Form).SendCommand(String.Empty, true);
             Assert.True(Ui.WaitUntil(() => _Terminal.Text.Split(new[] { "Main Menu" }, StringSplitOptions.None).Length > _Menus && _Terminal.Text.EndsWith("? ")));
         }
 
@@ -133,7 +120,7 @@ namespace Tests
             {
                 using (Instrument _Instrument = new Instrument("", false))
                 {
-                    frmMain _Form = Open(_Instrument);
+                    frmMain _Form = TerminalWindowTests.Open(_Instrument);
                     ToolStripItem _Status = Ui.Get<ToolStripItem>(_Form, "lblCaptureStatus");
                     String _Capture = Path.GetTempFileName() + ".txt";
                     List<String> _Messages = new List<String>();
@@ -184,7 +171,7 @@ namespace Tests
             {
                 using (Instrument _Instrument = new Instrument("", false))
                 {
-                    frmMain _Form = Open(_Instrument);
+                    frmMain _Form = TerminalWindowTests.Open(_Instrument);
                     String _Folder = Path.Combine(Path.GetTempPath(), "capture" + Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(_Folder);
                     String _Capture = Path.Combine(_Folder, "lost.txt");
@@ -196,7 +183,7 @@ namespace Tests
                     Assert.True(Ui.WaitUntil(() => _Messages.Count == 1));
 
                     String _Restored = Ui.Get<ToolStripItem>(_Form, "lblCaptureStatus").ToolTipText;
-                    String _Log = Screen(_Form).LogFilePath;
+                    String _Log = TerminalWindowTests.Screen(_Form).LogFilePath;
                     Assert.Equal(Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(_Log)), "CaptureRestore"), Path.GetDirectoryName(_Restored));
                     Assert.Contains(_Capture, _Messages[0]);
                     Assert.Contains(_Restored, _Messages[0]);
@@ -213,8 +200,8 @@ namespace Tests
             {
                 using (Instrument _Instrument = new Instrument("", false))
                 {
-                    frmMain _Form = Open(_Instrument);
-                    String _Log = Screen(_Form).LogFilePath;
+                    frmMain _Form = TerminalWindowTests.Open(_Instrument);
+                    String _Log = TerminalWindowTests.Screen(_Form).LogFilePath;
                     Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Terminal", "Logs"), Path.GetDirectoryName(_Log));
 
                     Ui.Click(_Form, "lblLog_Click");

@@ -14,7 +14,7 @@ namespace Tests
     /// </summary>
     public class TerminalWindowTests
     {
-        private static frmMain Open(Instrument Instrument, String Serial = "1234")
+        internal static frmMain Open(Instrument Instrument, String Serial = "1234")
         {
             frmMain _Form = new frmMain(new[] { "9.9", Instrument.PortName, "9600" });
             _Form.Show();
@@ -27,7 +27,7 @@ namespace Tests
             return Ui.Get<ToolStripItem>(Form, Name).Text;
         }
 
-        private static TerminalControl Screen(frmMain Form)
+        internal static TerminalControl Screen(frmMain Form)
         {
             return Ui.Get<TerminalControl>(Form, "txtTerminal");
         }
