@@ -64,9 +64,7 @@ namespace Tests
             {
                 Updater.frmMain _Form = new Updater.frmMain(Arguments);
                 for (int _Turn = 0; _Turn < Answers.Length; _Turn++) AnswerInTurn(_Messages, Answers[_Turn], _Turn);
-                // As in Main, a check that ends while the window loads closes it before it shows.
-                try { _Form.Show(); }
-                catch (ObjectDisposedException) when (_Form.IsDisposed) { }
+                _Form.Show();
                 // A window answered No stays open; otherwise it closes itself at the end.
                 int _Expected = WhileOpen == null ? Answers.Length : 1;
                 Ui.WaitUntil(() => _Form.IsDisposed || (_Expected > 0 && _Messages.Count == _Expected && Answers[_Expected - 1] == DialogResult.No), Seconds * 1000);
@@ -104,6 +102,32 @@ namespace Tests
                 Assert.True(Ui.WaitUntil(() => File.Exists(Path.Combine(_Folder, "installed.txt")), 10000));
                 Assert.True(File.Exists(Path.Combine(_Folder, App + ".")));
                 Assert.True(_App.WaitForExit(5000));
+            }
+        }
+
+        [Fact]
+        public void EndsTheProgramAfterAnUpdateFromTheWindow()
+        {
+            using (UpdateServer _Server = new UpdateServer("R9", "2.1.0"))
+            {
+                // As in Main: a Silent start checks with the window up, and Yes, Yes ends Run.
+                List<String> _Messages = new List<String>();
+                Boolean _Ended = true;
+                Ui.Run(() =>
+                {
+                    Updater.frmMain _Form = new Updater.frmMain(new[] { _Server.Url, App, "2.0", "Silent" });
+                    AnswerInTurn(_Messages, DialogResult.Yes, 0);
+                    AnswerInTurn(_Messages, DialogResult.Yes, 1);
+                    // A Run left running is ended after 30 s, through a quit that needs no main form.
+                    ApplicationContext _Context = new ApplicationContext(_Form);
+                    System.Windows.Forms.Timer _Limit = new System.Windows.Forms.Timer() { Interval = 30000 };
+                    _Limit.Tick += (_s, _e) => { _Ended = false; _Limit.Dispose(); _Context.MainForm = null; Application.ExitThread(); };
+                    _Limit.Start();
+                    Application.Run(_Context);
+                    _Limit.Dispose();
+                });
+                Assert.Contains("New version downloaded and verified", _Messages[1]);
+                Assert.True(_Ended);
             }
         }
 

@@ -16,15 +16,7 @@ namespace Updater
             frmMain _Form = new frmMain(args);
             if (!_Form.IsDisposed)
             {
-                // The check runs while the form loads, and its end closes the form. Under Mono the
-                // form is then disposed before Run has shown it, and the program simply ends.
-                try
-                {
-                    Application.Run(_Form);
-                }
-                catch (ObjectDisposedException) when (_Form.IsDisposed)
-                {
-                }
+                Application.Run(_Form);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
@@ -579,8 +580,19 @@ namespace Updater
 
         private void CloseApplication()
         {
-            Close();
-            Application.Exit();
+            // Under Mono the quit that Close and Exit post ends only the innermost message loop, so a
+            // timer closes the form from its own loop once no dialog around this call is open.
+            System.Windows.Forms.Timer _CloseTimer = new System.Windows.Forms.Timer() { Interval = 100 };
+            _CloseTimer.Tick += new EventHandler((_s, _e) =>
+            {
+                if (!Application.OpenForms.Cast<Form>().Any(_Form => _Form.Modal))
+                {
+                    _CloseTimer.Dispose();
+                    Close();
+                    Application.Exit();
+                }
+            });
+            _CloseTimer.Start();
         }
 
         private void CloseMainApplication()
