@@ -13,8 +13,9 @@ namespace Terminal
 
         public frmAsync(String Title, String Description, Boolean AllowCancel)
         {
-            InitializeComponent();
+            // The title comes first: Mono sizes a window without a control box by its title then.
             Text = Title;
+            InitializeComponent();
             this.Description = Description;
             this.AllowCancel = AllowCancel;
         }
