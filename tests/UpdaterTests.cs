@@ -27,10 +27,7 @@ namespace Tests
             {
                 String _Folder = Path.Combine(Path.GetTempPath(), "updates" + Guid.NewGuid().ToString("N"));
                 Run("python3", String.Format("\"{0}\" {1} {2} {3} {4} {5}", Path.Combine(Instrument.Root, "stubs", "make_update.py"), App, Release, Version, _Folder, Md5 == null ? "" : "--md5 " + Md5));
-                TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
-                _Listener.Start();
-                int _Port = ((IPEndPoint)_Listener.LocalEndpoint).Port;
-                _Listener.Stop();
+                int _Port = FreePort();
                 Url = String.Format("http://127.0.0.1:{0}/", _Port);
                 _Process = Process.Start(new ProcessStartInfo("python3", String.Format("-m http.server {0} --bind 127.0.0.1 --directory {1}", _Port, _Folder)) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
                 Stopwatch _Watch = Stopwatch.StartNew();
@@ -46,6 +43,15 @@ namespace Tests
                 if (!_Process.HasExited) _Process.Kill();
                 _Process.WaitForExit();
             }
+        }
+
+        private static int FreePort()
+        {
+            TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
+            _Listener.Start();
+            int _Port = ((IPEndPoint)_Listener.LocalEndpoint).Port;
+            _Listener.Stop();
+            return _Port;
         }
 
         private static void Run(String Program, String Arguments)
@@ -149,6 +155,22 @@ namespace Tests
             {
                 Assert.Contains("There are no updates available", RunUpdater(new[] { _Server.Url, App, "2.0.0", "Normal" }, new[] { DialogResult.OK }).Single());
                 Assert.Empty(RunUpdater(new[] { _Server.Url, App, "2.0.0", "Silent" }, new DialogResult[0]));
+
+                // An index sent in chunks, without a length, is read as well.
+                String _Chunked = String.Format("http://127.0.0.1:{0}/", FreePort());
+                HttpListener _Listener = new HttpListener();
+                _Listener.Prefixes.Add(_Chunked);
+                _Listener.Start();
+                _Listener.BeginGetContext(_Result =>
+                {
+                    HttpListenerResponse _Response = _Listener.EndGetContext(_Result).Response;
+                    _Response.SendChunked = true;
+                    byte[] _Index = System.Text.Encoding.ASCII.GetBytes(App + "_R7_LINUX_2.0.0.zip 0123\n");
+                    _Response.OutputStream.Write(_Index, 0, _Index.Length);
+                    _Response.Close();
+                }, null);
+                Assert.Contains("There are no updates available", RunUpdater(new[] { _Chunked, App, "2.0.0", "Normal" }, new[] { DialogResult.OK }).Single());
+                _Listener.Close();
             }
             using (UpdateServer _Server = new UpdateServer("R7", "2.0.0"))
             {

@@ -200,7 +200,10 @@ namespace Updater
                     {
                         using (Stream str = resp.GetResponseStream())
                         {
-                            byte[] Buffer = new byte[resp.ContentLength];
+                            // An answer without a length (sent in chunks) is read to its end.
+                            MemoryStream Whole = new MemoryStream();
+                            if (resp.ContentLength < 0) str.CopyTo(Whole);
+                            byte[] Buffer = (resp.ContentLength < 0) ? Whole.ToArray() : new byte[resp.ContentLength];
 
                             int Offset = 0;
                             int Read;
@@ -316,6 +319,13 @@ namespace Updater
                     Thread.Sleep(200);
                 }
 
+                // A download that stalled past the timeout is stopped and counts as failed.
+                if (!_DownloadDone)
+                {
+                    _Client.CancelAsync();
+                    _Success = false;
+                }
+
                 e.Result = new object[] { "Download", _Success, _FilePath, _MD5 };
             }
             #endregion
@@ -383,7 +393,8 @@ namespace Updater
                 long BytesReceived = (long)((object[])e.UserState)[1];
                 long TotalBytesToReceive = (long)((object[])e.UserState)[2];
 
-                if (BytesReceived == -1)
+                // Without a known size (-1) no percentage can be shown.
+                if (BytesReceived == -1 || TotalBytesToReceive <= 0)
                 {
                     _FrmAsync.Description = "Downloading update...";
                 }
