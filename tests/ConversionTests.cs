@@ -25,6 +25,14 @@ namespace Tests
             public string Name;
         }
 
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        public struct Flagged
+        {
+            public bool On;
+            public char Letter;
+            public int Count;
+        }
+
         [Fact]
         public void ConvertsStructuresInEitherByteOrder()
         {
@@ -44,6 +52,14 @@ namespace Tests
                 DataConversion.ParseStruct(_Record).Select(_S => String.Format("{0}:{1}:{2}", _S.Name, _S.Offset, _S.Size)));
             Assert.Equal(4, DataConversion.GetFieldLength(_Record, "Name"));
             Assert.Equal(4, DataConversion.GetFieldLength(_Record, "Count"));
+
+            // Bool (4 bytes) and char (1 byte) fields take their room, so later fields stay in place.
+            Flagged _Flagged = new Flagged() { On = true, Letter = 'A', Count = 0x01020304 };
+            Assert.Equal(new[] { "On:0:4", "Letter:4:1", "Count:5:4" }, DataConversion.ParseStruct(_Flagged).Select(_S => String.Format("{0}:{1}:{2}", _S.Name, _S.Offset, _S.Size)));
+            Assert.Equal(new byte[] { 0, 0, 0, 1, 65, 1, 2, 3, 4 }, DataConversion.StructToBytes(_Flagged, DataConversion.Endian.Big));
+
+            Assert.Equal(new byte[] { 0x34, 0x12 }, DataConversion.UShortToBytes(0x1234));
+            Assert.Equal(new byte[] { 0x12, 0x34 }, DataConversion.UShortToBytes(0x1234, DataConversion.Endian.Big));
         }
 
         [Fact]
@@ -116,6 +132,9 @@ namespace Tests
             Assert.True(_Converter.GetStandardValuesSupported(_Context));
             Assert.Equal(new[] { "[1, one]", "[3, thr]" }, _Converter.GetStandardValues(_Context).Cast<Object>().Select(_V => _V.ToString()));
             Assert.Equal("one", _Converter.ConvertTo(_Context, null, _Selection.Chosen, typeof(String)));
+            // With no entry chosen, or one that is not offered, the name is empty.
+            Assert.Equal(String.Empty, _Converter.ConvertTo(_Context, null, new short[4], typeof(String)));
+            Assert.Equal(String.Empty, _Converter.ConvertTo(_Context, null, new short[] { 2, 0, 1, 0 }, typeof(String)));
             Assert.Equal(new short[] { 3, 0, 0, 1 }, _Converter.ConvertFrom(_Context, null, "[3, thr]"));
             Assert.Equal("thr\0", System.Text.Encoding.ASCII.GetString(_Selection.Names, 0, 4));
         }

@@ -64,7 +64,9 @@ namespace Tests
                 DeviceHelper _Device = _Instrument.Device;
                 Assert.False(_Device.EnterPicoDos("wrong"));
                 Assert.True(_Device.EnterPicoDos("secret", true));
+                Assert.Equal(DeviceHelper.States.Pico, _Device.GetCurrentState());
                 Assert.True(_Device.EnterPBM());
+                Assert.Equal(DeviceHelper.States.PBM, _Device.GetCurrentState());
                 Assert.True(_Device.ExitPBM());
                 Assert.True(_Device.SendS(DeviceHelper.States.Pico));
                 Assert.True(_Device.ExitPicoDos(true, SerialCommunication.BaudRates.n009600));
@@ -156,6 +158,11 @@ namespace Tests
                 Assert.True(_Received.Count < 5);
                 // The instrument is back at its GUI prompt after the cancel.
                 Assert.True(_Device.SendCR(DeviceHelper.States.GUI));
+
+                // A cancelled sensor file download fails and writes no file.
+                String _File = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                Assert.False(_Device.DownloadOffloadSensorFile(_File));
+                Assert.False(File.Exists(_File));
             }
         }
     }

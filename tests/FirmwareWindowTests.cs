@@ -51,6 +51,19 @@ namespace Tests
                     Ui.AnswerMessage(_Messages);
                     Ui.Click(_Form, "btnUpdateFirmware_Click");
                     Assert.Contains("Unable to start update", _Messages.Last());
+
+                    // A program file that is gone when the upload starts ends the same way.
+                    AnswerPassword("admin");
+                    Ui.AnswerFile(_Program);
+                    Ui.Answer<frmChoices>(_Choices =>
+                    {
+                        File.Delete(_Program);
+                        _Choices.DialogResult = DialogResult.OK;
+                    });
+                    Ui.AnswerMessage(_Messages);
+                    Ui.Click(_Form, "btnUpdateFirmware_Click");
+                    Assert.Equal(3, _Messages.Count);
+                    Assert.Contains("Unable to start update", _Messages.Last());
                     Ui.CloseWindow(_Form);
                     File.Delete(_Program);
                 }
@@ -188,6 +201,17 @@ namespace Tests
                     Assert.Contains(_Capture, _Messages[0]);
                     Assert.Contains(_Restored, _Messages[0]);
                     Assert.Contains("RentaTor Research Laboratories", File.ReadAllText(_Restored));
+
+                    // Saving the captures before opening one restores a failed capture too.
+                    Ui.Click(_Form, "btnCaptureStop_Click");
+                    Directory.CreateDirectory(_Folder);
+                    StartCapture(_Form, Path.Combine(_Folder, "again.txt"));
+                    Directory.Delete(_Folder, true);
+                    Ui.AnswerMessage(_Messages);
+                    Ui.Click(_Form, "btnCaptureOpen_Click");
+                    Assert.Equal(2, _Messages.Count);
+                    _Restored = Ui.Get<ToolStripItem>(_Form, "lblCaptureStatus").ToolTipText;
+                    Assert.True(Ui.WaitUntil(() => Ui.OpenedPaths().Contains(_Restored)));
                     Ui.CloseWindow(_Form);
                 }
             });
@@ -215,6 +239,8 @@ namespace Tests
                     Ui.CloseWindow(_Form);
                     Assert.False(_Serial.IsOpen);
                     Assert.Equal(2, File.ReadAllText(_Log).Split(new[] { "Main Menu" }, StringSplitOptions.None).Length - 1);
+                    // A terminal that never got a window closes without a log to save.
+                    new TerminalControl().Dispose();
                 }
             });
         }

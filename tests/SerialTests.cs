@@ -64,6 +64,12 @@ namespace Tests
                 Assert.True(_Serial.IsOpen);
                 Assert.Equal(19200, _Serial.iPort.BaudRate);
                 Assert.Contains("Selection", _Serial.WriteAndRead(String.Empty, 300));
+
+                // A connection whose encoding is never set reads text too.
+                _Serial.Close();
+                SerialCommunication _Plain = new SerialCommunication(_Instrument.PortName);
+                Assert.Contains("Selection", _Plain.WriteAndRead(String.Empty, 300));
+                _Plain.Close();
             }
         }
 

@@ -179,7 +179,9 @@ namespace Tests
                     Assert.True(Ui.WaitUntil(() => _Terminal.Text.EndsWith("^C\r\n")));
                     Key(_Terminal, Keys.A | Keys.Control, '\u0001');
 
-                    // The instrument's backspace removes the echoed character.
+                    // Left raises no key press, and the next character still goes out. The
+                    // instrument's backspace removes the echoed character.
+                    Ui.Call(_Terminal, "OnKeyDown", new KeyEventArgs(Keys.Left));
                     Key(_Terminal, Keys.X, 'x');
                     Assert.True(Ui.WaitUntil(() => _Terminal.Text.EndsWith("^C\r\nx")));
                     Key(_Terminal, Keys.Back, '\b');
@@ -288,9 +290,16 @@ namespace Tests
                 Assert.True(Ui.WaitUntil(() => _Picker.Value.TimeOfDay == new TimeSpan(23, 59, 58)));
                 Assert.Equal(DateTime.Today, _Picker.Value.Date);
                 Assert.Equal("23:59:58", _Picker.Text);
+                // A field emptied or pasted into through its context menu reads as its minimum.
+                Ui.Get<TextBox>(_Picker, "txtMinute").Text = String.Empty;
+                Ui.Get<TextBox>(_Picker, "txtSecond").Text = "ab";
+                Assert.True(Ui.WaitUntil(() => _Picker.Text == "23:00:00"));
+                Assert.Equal(new TimeSpan(23, 0, 0), _Picker.Value.TimeOfDay);
                 _Picker.SetToCurrentTime();
                 Assert.True(Ui.WaitUntil(() => Math.Abs((_Picker.Value - DateTime.Now).TotalSeconds) < 2));
                 _Form.Close();
+                // Its clock stops with the control.
+                Assert.False(Ui.Get<Timer>(_Picker, "_tmrTimeTracker").Enabled);
             });
         }
 

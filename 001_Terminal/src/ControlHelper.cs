@@ -72,6 +72,7 @@ namespace Terminal
                 // waits until it has read the whole string.
                 XClipboard.StandardInput.Close();
                 XClipboard.WaitForExit();
+                XClipboard.Dispose();
             }
             else if (Platform == Platform.Mac)
             {
@@ -91,6 +92,7 @@ namespace Terminal
                 PbCopy.StandardInput.Write(_Text);
                 PbCopy.StandardInput.Close();
                 PbCopy.WaitForExit();
+                PbCopy.Dispose();
             }
         }
 
@@ -137,6 +139,7 @@ namespace Terminal
                 // block the child process.
                 Result = XClipboard.StandardOutput.ReadToEnd();
                 XClipboard.WaitForExit();
+                XClipboard.Dispose();
             }
             else if (Platform == Platform.Mac)
             {
@@ -153,6 +156,7 @@ namespace Terminal
                 PbPaste.Start();
                 Result = PbPaste.StandardOutput.ReadToEnd();
                 PbPaste.WaitForExit();
+                PbPaste.Dispose();
             }
 
             return Result;

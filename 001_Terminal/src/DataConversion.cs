@@ -65,7 +65,9 @@ namespace Terminal
                 typeof(string),
                 typeof(ushort),
                 typeof(uint),
-                typeof(ulong)
+                typeof(ulong),
+                typeof(bool),
+                typeof(char)
             };
 
             FieldInfo[] Fields = _Type.GetFields().Where(_W => _W.IsStatic == false).ToArray();
@@ -130,14 +132,14 @@ namespace Terminal
 
         /// <summary>
         /// The names are swapped: LowerByte holds the high byte. For example, 0x1234 gives {0x12,
-        /// 0x34} before any flip, which is big-endian order, and the flip runs only when the
-        /// requested order differs from the host.
+        /// 0x34} before any flip, which is big-endian order, so the flip runs when little-endian
+        /// order is requested.
         /// </summary>
         public static byte[] UShortToBytes(ushort val, Endian Endian = Endian.Little)
         {
             byte LowerByte = (byte)(val / 0x100);
             byte UpperByte = (byte)(val % 0x100);
-            bool FlipEndian = BitConverter.IsLittleEndian != (Endian == Endian.Little);
+            bool FlipEndian = (Endian == Endian.Little);
             byte[] Result = new byte[] { LowerByte, UpperByte };
             if (FlipEndian == true)
             {
@@ -173,7 +175,8 @@ namespace Terminal
                 typeof(double),
                 typeof(ushort),
                 typeof(uint),
-                typeof(ulong)
+                typeof(ulong),
+                typeof(bool)
             };
 
             foreach (StructInfo StructInfo in Data)
@@ -532,9 +535,9 @@ namespace Terminal
                 if (char.IsUpper(Name[I]) && Name[I - 1] != ' ' && !char.IsUpper(Name[I - 1])) 
                     Result.Append(' ');
                 Result.Append(Name[I]);
-                // A space is also put at the end of a run of capitals when the next letter is
-                // lower case, which splits an acronym from the word that follows it.
-                if (I > 1 && I < Name.Length - 1 && char.IsUpper(Name[I]) && char.IsUpper(Name[I - 1]) && char.IsLower(Name[I + 1]))
+                // A space is also put after a run of capitals when its next capital starts a lower
+                // case word, which splits an acronym from the word that follows it.
+                if (I < Name.Length - 2 && char.IsUpper(Name[I]) && char.IsUpper(Name[I + 1]) && char.IsLower(Name[I + 2]))
                     Result.Append(' ');
             }
 

@@ -113,13 +113,14 @@ namespace Terminal
             int _Timeout = 4000;
             var _Response = _Serial.WriteAndRead(String.Empty, _Timeout);
             // Checks run in this order and the first match wins, so a reply fitting several
-            // patterns takes the earliest state. Anything else gives Unknown.
+            // patterns takes the earliest state. Pico and PBM come before GUI, because their
+            // prompts also end in the GUI prompt ">". Anything else gives Unknown.
             if (CheckState(States.DoNotDisturb, _Response)) State = States.DoNotDisturb;
             else if (CheckState(States.Asleep, _Response)) State = States.Asleep;
             else if (CheckState(States.MainMenu, _Response)) State = States.MainMenu;
-            else if (CheckState(States.GUI, _Response)) State = States.GUI;
             else if (CheckState(States.Pico, _Response)) State = States.Pico;
             else if (CheckState(States.PBM, _Response)) State = States.PBM;
+            else if (CheckState(States.GUI, _Response)) State = States.GUI;
             return State;
         }
 
@@ -631,6 +632,10 @@ namespace Terminal
                             Stream.Write(_Offload, 0, _Offload.Length);
                             Stream.Flush();
                         }
+                    }
+                    else
+                    {
+                        Success = false;
                     }
                 }
                 System.Threading.Thread.Sleep(1000); //delay to wait for the instrument to be ready;
@@ -1171,17 +1176,24 @@ namespace Terminal
             byte[] Result = null;
             MemoryStream _Stream = new MemoryStream();
             // Only an end-of-file termination yields data, and any other outcome returns null.
-            // Padding is trimmed with the same value given to the constructor.
-            XModem.TerminationReasonEnum _Result = _CurrentXModem.Receive(_Stream);
-            if (_Result == XModem.TerminationReasonEnum.EndOfFile)
+            // Padding is trimmed with the same value given to the constructor. The XModem port is
+            // released and the shared connection reopened even when the receive throws.
+            try
             {
-                Result = _Stream.ToArray();
-                Result = _CurrentXModem.TrimPaddingBytesFromEnd(Result, 26);
+                XModem.TerminationReasonEnum _Result = _CurrentXModem.Receive(_Stream);
+                if (_Result == XModem.TerminationReasonEnum.EndOfFile)
+                {
+                    Result = _Stream.ToArray();
+                    Result = _CurrentXModem.TrimPaddingBytesFromEnd(Result, 26);
+                }
             }
-            _CurrentXModem.Port.Close();
-            _CurrentXModem.Port.Dispose();
-            System.Threading.Thread.Sleep(200); //delay to wait for the instrument to be ready;
-            _Serial.Open();
+            finally
+            {
+                _CurrentXModem.Port.Close();
+                _CurrentXModem.Port.Dispose();
+                System.Threading.Thread.Sleep(200); //delay to wait for the instrument to be ready;
+                _Serial.Open();
+            }
             return Result;
         }
 
@@ -1198,6 +1210,9 @@ namespace Terminal
             var XModem1K = _CurrentXModem;
             int Result = 0;
             _XModemBytesSent = 0; //reset transfer progress to 0
+            // As in XModemReceiveBytes, the port is released and the connection reopened even when
+            // the send throws.
+            try
             {
                 int length = 1024;
 
@@ -1221,13 +1236,16 @@ namespace Terminal
 
                 XModem1K.EndFile();
             }
+            finally
+            {
+                _CurrentXModem.Port.Close();
+                _CurrentXModem.Port.Dispose();
+                System.Threading.Thread.Sleep(200); //delay to wait for the instrument to be ready;
+                _Serial.Open();
+            }
 
             Result = _XModemBytesSent;
 
-            _CurrentXModem.Port.Close();
-            _CurrentXModem.Port.Dispose();
-            System.Threading.Thread.Sleep(200); //delay to wait for the instrument to be ready;
-            _Serial.Open();
             return Result;
         }
 

@@ -440,8 +440,8 @@ namespace Terminal
                 _PicoDos = true;
             }
             // The handler writes to the captured local _Success, so a transfer error fails the
-            // steps below.
-            _DeviceHelper.UploadProgress += (_s, _e) =>
+            // steps below. It is removed after the upload, so a later update adds its own alone.
+            EventHandler<DeviceHelper.DataTransferEventArgs> _UploadProgress = (_s, _e) =>
             {
                 if (_e.Error)
                 {
@@ -452,6 +452,7 @@ namespace Terminal
                     bgwUpdate.ReportProgress(1, new Object[] { true, _e });
                 }
             };
+            _DeviceHelper.UploadProgress += _UploadProgress;
             // Upload is attempted only if PicoDOS entry succeeded.
             if (_Success)
             {
@@ -464,6 +465,7 @@ namespace Terminal
                     _Success = _DeviceHelper.UploadProgram_CF2(_FilePath, _BaudRate);
                 }
             }
+            _DeviceHelper.UploadProgress -= _UploadProgress;
             if (_Success)
             {
                 _PicoDos = false;
@@ -504,9 +506,10 @@ namespace Terminal
         }
         private void bgwUpdate_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            
-            Boolean _Success = (Boolean)((Object[])e.Result)[0];
-            Boolean _PicoDos = (Boolean)((Object[])e.Result)[1];
+            // A worker that failed with an error has no result, and is reported as an update that
+            // could not start.
+            Boolean _Success = e.Error == null && (Boolean)((Object[])e.Result)[0];
+            Boolean _PicoDos = e.Error != null || (Boolean)((Object[])e.Result)[1];
             if (_FrmAsync != null)
             {
                 _FrmAsync.Close();

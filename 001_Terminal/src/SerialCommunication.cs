@@ -126,7 +126,7 @@ namespace Terminal
         /// the encoding for com port data
         /// </summary>
         [DefaultValue(typeof(Encoding), "windows-1250")]
-        public Encoding iEncoding { get; set; }
+        public Encoding iEncoding { get; set; } = Encoding.GetEncoding(1250);
         /// <summary>
         /// internal usage for protocol mode
         /// </summary>
@@ -373,22 +373,27 @@ namespace Terminal
             string returnValue = null;
 
             _WriteAndRead = true;
+            int PreviousResponseDelay = this.ResponseDelay;
             try
             {
-                int PreviousResponseDelay = this.ResponseDelay;
                 if (ResponseDelay.HasValue)
                     this.ResponseDelay = ResponseDelay.Value;
 
                 CheckPortStatus();
+                // Waiting starts before the write, so a reply read at once is not missed.
+                _WaitingForResponse = true;
                 iPort.Write(Message + (AppendLineFeed ? LineFeed : string.Empty));
 
                 returnValue = WaitForResponse() ? _ReturnMessage : "Serial Error";
-                this.ResponseDelay = PreviousResponseDelay;
             }
 
             catch (Exception ex)
             {
                 returnValue = "Serial Error";
+            }
+            finally
+            {
+                this.ResponseDelay = PreviousResponseDelay;
             }
 
             _WriteAndRead = false;
@@ -425,9 +430,9 @@ namespace Terminal
         {
             _ReturnBytes = new byte[ResponseSize];
             _WriteAndReadBytes = true;
+            int PreviousResponseDelay = this.ResponseDelay;
             try
             {
-                int PreviousResponseDelay = this.ResponseDelay;
                 if (ResponseDelay.HasValue)
                     this.ResponseDelay = ResponseDelay.Value;
 
@@ -439,12 +444,16 @@ namespace Terminal
                     System.Threading.Thread.Sleep(15);
                 }
 
+                _WaitingForResponse = true;
                 WaitForResponse();
-                this.ResponseDelay = PreviousResponseDelay;
             }
 
             catch (Exception ex)
             {
+            }
+            finally
+            {
+                this.ResponseDelay = PreviousResponseDelay;
             }
             _WriteAndReadBytes = false;
             return _ReturnBytes;
@@ -463,21 +472,25 @@ namespace Terminal
         {
             _ReturnBytes = new byte[ResponseSize];
             _WriteAndReadBytes = true;
+            int PreviousResponseDelay = this.ResponseDelay;
             try
             {
-                int PreviousResponseDelay = this.ResponseDelay;
                 if (ResponseDelay.HasValue)
                     this.ResponseDelay = ResponseDelay.Value;
 
                 CheckPortStatus();
+                _WaitingForResponse = true;
                 iPort.Write(Bytes, 0, Bytes.Length);
 
                 WaitForResponse();
-                this.ResponseDelay = PreviousResponseDelay;
             }
 
             catch (Exception ex)
             {
+            }
+            finally
+            {
+                this.ResponseDelay = PreviousResponseDelay;
             }
             _WriteAndReadBytes = false;
             return _ReturnBytes;
@@ -485,12 +498,11 @@ namespace Terminal
 
         /// <summary>
         /// insures only complete messages are processed
-        /// waits until timeout or timeout delay is met
+        /// waits until timeout or timeout delay is met; callers set the waiting flag
         /// </summary>
         /// <returns>true if response recieved</returns>
         private bool WaitForResponse()
         {
-            _WaitingForResponse = true;
             _SuppressDataReceived = true;
 
             int Timeout = 5000 + ResponseDelay;

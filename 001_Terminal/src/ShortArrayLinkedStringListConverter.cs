@@ -82,9 +82,11 @@ namespace Terminal
 
             if (value.GetType() == typeof(short[]) && destinationType == typeof(string))
             {
+                // The list is read from the instance being shown, not one shown before.
+                if (context != null) GetStandardValuesSupported(context);
                 short Value = -1;
-                // The first index from 1 upward that holds 1 is the selection. If none is found
-                // the lookup uses -1, which has no key and throws.
+                // The first index from 1 upward that holds 1 is the selection. A selection that is
+                // not in the list, or none at all, shows as empty.
                 for (short I = 1; I < _ArraySize; ++I)
                 { 
                     if (((short[])value)[I] == 1)
@@ -94,7 +96,8 @@ namespace Terminal
                     }
                 }
 
-                Result = _Values[Value];
+                string Name;
+                Result = _Values.TryGetValue(Value, out Name) ? Name : string.Empty;
             }
 
             return Result;
@@ -102,6 +105,8 @@ namespace Terminal
 
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
         {
+            // The selection goes into the linked bytes of the instance being edited.
+            if (context != null) GetStandardValuesSupported(context);
             string Value = (string)value;
             // The value is expected to look like "[index, name]", the text of a key-value pair,
             // and the index is read between the bracket and the comma.

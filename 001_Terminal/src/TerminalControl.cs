@@ -143,7 +143,8 @@ namespace Terminal
         {
             try
             {
-                foreach (KeyValuePair<string, StringBuilder> sb in _Captures)
+                // A copy is walked, because restoring a failed capture changes the dictionary.
+                foreach (KeyValuePair<string, StringBuilder> sb in _Captures.ToList())
                 {
                     if (_Remove)
                     {
@@ -183,7 +184,8 @@ namespace Terminal
 
         public void SaveCaptures()
         {
-            foreach (KeyValuePair<string, StringBuilder> sb in _Captures)
+            // A copy is walked, because restoring a failed capture changes the dictionary.
+            foreach (KeyValuePair<string, StringBuilder> sb in _Captures.ToList())
                 SaveCapture(sb.Key, sb.Value);
         }
 
@@ -269,14 +271,23 @@ namespace Terminal
                                     if (Text[Text.Length - 1] == '\r' | Text[Text.Length - 1] == '\n')
                                     {
                                         if (Text[Text.Length - 2] == '\r' | Text[Text.Length - 2] == '\n')
+                                        {
+                                            // Both line break characters go from the log too.
                                             Select(Text.Length - 2, 2);
+                                            UpdateLog(null, true);
+                                        }
                                     }
                                 }
                                 SelectedText = string.Empty;
                                 UpdateLog(null, true);
                             }
                         }
-                        else
+                        // End of file and bell characters are handled as in the branches below.
+                        else if (c == (char)7)
+                        {
+                            System.Media.SystemSounds.Beep.Play();
+                        }
+                        else if (c != (char)EOF)
                         {
                             AppendText(c.ToString());
                             UpdateLog(c.ToString(), false);
@@ -291,7 +302,11 @@ namespace Terminal
                     foreach (char C_loopVariable in _Message)
                     {
                         c = C_loopVariable;
-                        if (c != (char)EOF)
+                        if (c == (char)7)
+                        {
+                            System.Media.SystemSounds.Beep.Play();
+                        }
+                        else if (c != (char)EOF)
                         {
                             AppendText(c.ToString());
                             UpdateLog(c.ToString(), false);
@@ -344,7 +359,8 @@ namespace Terminal
         }
         protected override void Dispose(bool disposing)
         {
-            if (!DesignMode)
+            // A control whose handle was never created has no log to save.
+            if (!DesignMode && _sbLog != null)
             {
                 SaveLog();
                 foreach (string path in ActiveCaptures)
@@ -373,6 +389,8 @@ namespace Terminal
         protected override void OnKeyDown(KeyEventArgs e)
         {
             e.Handled = true;
+            // Keys that set _Ignore below raise no key press to clear it, so each new key clears it.
+            _Ignore = false;
             // Disgard keys for serial terminal
             if (e.KeyData == (Keys.C | Keys.Control))
                 _ControlC = true;
@@ -380,7 +398,8 @@ namespace Terminal
                 _ControlOther = true;
             else if (e.KeyData == Keys.Down)
             {
-                if (EnableHistory)
+                // Without an earlier line in the history there is nothing to resend.
+                if (EnableHistory && _History.Count > 1)
                 {
                     _Down = true;
                     OnKeyPress(new KeyPressEventArgs((char)0));
@@ -388,7 +407,7 @@ namespace Terminal
             }
             else if (e.KeyData == Keys.Up)
             {
-                if (EnableHistory)
+                if (EnableHistory && _History.Count > 1)
                 {
                     _Up = true;
                     OnKeyPress(new KeyPressEventArgs((char)0));

@@ -40,7 +40,8 @@ namespace Terminal
 
             if (!this.DesignMode)
             {
-                _tmrTimeTracker = new System.Windows.Forms.Timer() { Interval = 500 };
+                // Both timers belong to components, so they are disposed with the control.
+                _tmrTimeTracker = new System.Windows.Forms.Timer(components) { Interval = 500 };
                 _tmrTimeTracker.Tick += new EventHandler(_tmrTimeTracker_Tick);
                 _CurrentTime = DateTime.Now;
                 // Runs one tick straight away so Text and the label are filled before the first
@@ -50,7 +51,7 @@ namespace Terminal
                 _tmrTimeTracker.Enabled = true;
 
                 // This interval is replaced with 500 on each press.
-                _tmrMultiClick = new Timer() { Interval = 1000 };
+                _tmrMultiClick = new Timer(components) { Interval = 1000 };
                 _tmrMultiClick.Tick += new EventHandler(_tmrMultiClick_Tick);
 
                 //buttons used to increase/decreasr the timer values        
@@ -66,6 +67,11 @@ namespace Terminal
                 txtMinute.Tag = new object[] { 0, 59 };
                 txtSecond.Tag = new object[] { 0, 59 };
 
+                // Text pasted or cut through the context menu raises no key press, so it is
+                // checked when it changes.
+                txtHour.TextChanged += new EventHandler(txt_TextChanged);
+                txtMinute.TextChanged += new EventHandler(txt_TextChanged);
+                txtSecond.TextChanged += new EventHandler(txt_TextChanged);
             }
         }
 
@@ -275,6 +281,19 @@ namespace Terminal
 
 
 
+        }
+
+        private void txt_TextChanged(object sender, EventArgs e)
+        {
+            TextBox txt = (TextBox)sender;
+            int minVal = (int)((object[])txt.Tag)[0];
+            int maxVal = (int)((object[])txt.Tag)[1];
+            int val;
+            // Anything but a number within the field's range is replaced with the minimum.
+            if (!int.TryParse(txt.Text, out val) || val < minVal || val > maxVal)
+            {
+                txt.Text = minVal.ToString("00");
+            }
         }
 
         #region Private Methods
